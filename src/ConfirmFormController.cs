@@ -56,7 +56,7 @@ namespace proxy2
         {
             if (form.Visible)
             {
-                form.Hide();
+                form.Invoke(new MethodInvoker(form.Hide));
                 formHidden = true;
                 // A bubble left over from another request is hidden, with a pause before it is
                 // reused.
@@ -87,8 +87,7 @@ namespace proxy2
 
                 if (ts.TotalMilliseconds >= 10000.0)
                 {
-                    // This call is made from the request thread, not the UI thread.
-                    form.HideBySlow();
+                    form.Invoke(new MethodInvoker(form.HideBySlow));
                     formHidden = true;
                     break;
                 }

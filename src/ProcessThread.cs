@@ -84,35 +84,35 @@ namespace proxy2
 
             byte[] buffer = new byte[8192];
 
-            if (context.Request.HasEntityBody)
-            {
-                serverRequest.ContentType = context.Request.ContentType;
-                // -1 means no length was given, such as a chunked upload, and in that case no
-                // length is set.
-                if (context.Request.ContentLength64 >= 0)
-                {
-                    serverRequest.ContentLength = context.Request.ContentLength64;
-                }
-
-                Stream clientStream = context.Request.InputStream;
-                Stream serverStream = serverRequest.GetRequestStream();
-
-                while (true)
-                {
-                    int read = clientStream.Read(buffer, 0, buffer.Length);
-                    if (read == 0)
-                        break;
-                    serverStream.Write(buffer, 0, read);
-                }
-
-                serverStream.Flush();
-                clientStream.Close();
-                serverStream.Close();
-            }
-
-           HttpWebResponse serverResponse = null;
+            HttpWebResponse serverResponse = null;
             try
             {
+                if (context.Request.HasEntityBody)
+                {
+                    serverRequest.ContentType = context.Request.ContentType;
+                    // -1 means no length was given, such as a chunked upload, and in that case no
+                    // length is set.
+                    if (context.Request.ContentLength64 >= 0)
+                    {
+                        serverRequest.ContentLength = context.Request.ContentLength64;
+                    }
+
+                    Stream clientStream = context.Request.InputStream;
+                    Stream serverStream = serverRequest.GetRequestStream();
+
+                    while (true)
+                    {
+                        int read = clientStream.Read(buffer, 0, buffer.Length);
+                        if (read == 0)
+                            break;
+                        serverStream.Write(buffer, 0, read);
+                    }
+
+                    serverStream.Flush();
+                    clientStream.Close();
+                    serverStream.Close();
+                }
+
                 serverResponse = serverRequest.GetResponse() as HttpWebResponse;
             }
             catch (WebException we)

@@ -1,0 +1,9 @@
+namespace proxy2
+{
+    /// <summary>
+    /// モデルのインターフェース
+    /// </summary>
+    public interface IModel
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace proxy2
+{
+    /// <summary>
+    /// ビューのインターフェース
+    /// </summary>
+    public interface IView
+    {
+    }
+}
