@@ -74,14 +74,14 @@ namespace proxy2
                     // Throws if nothing subscribed to GetContext, and that exception is swallowed
                     // like any other.
                     this.GetContext( htmlContext);
-
-                    // なんかCPUリソースを食ってしまうのでスリープ
-                    Thread.Sleep(10);
                 }
                 catch (Exception)
                 {
                     // do nothing
                 }
+
+                // なんかCPUリソースを食ってしまうのでスリープ
+                Thread.Sleep(10);
             }
         }
 
