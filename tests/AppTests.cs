@@ -38,7 +38,7 @@ namespace proxy2.Tests
 
         static void Click(RunningApp app, ConfirmForm bubble, string button)
         {
-            app.OnUi(() => { ((Button)bubble.Controls[button]).PerformClick(); return 0; });
+            app.OnUi(((Button)bubble.Controls[button]).PerformClick);
         }
 
         static void AssertBlocked((HttpWebResponse response, string body) r, string name)
@@ -189,10 +189,10 @@ namespace proxy2.Tests
                     app.OnUi(() => new[] { form.Left, form.Top, bubble.Left, bubble.Top }));
 
                 ContextMenuStrip menu = RunningApp.Field<ContextMenuStrip>(mfc, "contextMenu");
-                app.OnUi(() => { menu.Items[0].PerformClick(); return 0; });
+                app.OnUi(menu.Items[0].PerformClick);
                 Assert.False(app.OnUi(() => form.Visible));
                 NotifyIcon icon = RunningApp.Field<NotifyIcon>(app.Controller<TaskTrayController>("task"), "notifyIcon");
-                app.OnUi(() => { menu.Items[1].PerformClick(); return 0; });
+                app.OnUi(menu.Items[1].PerformClick);
                 Assert.True(app.Ended());
                 Assert.False(icon.Visible);
                 Assert.False(RunningApp.PortOpen());
@@ -207,11 +207,11 @@ namespace proxy2.Tests
                 TaskTrayController tray = app.Controller<TaskTrayController>("task");
                 ContextMenuStrip menu = RunningApp.Field<ContextMenuStrip>(tray, "contextMenu");
                 MainForm form = app.Controller<MainFormController>("main").Form;
-                app.OnUi(() => { menu.Items[1].PerformClick(); return 0; });
+                app.OnUi(menu.Items[1].PerformClick);
                 Assert.False(app.OnUi(() => form.Visible));
-                app.OnUi(() => { menu.Items[0].PerformClick(); return 0; });
+                app.OnUi(menu.Items[0].PerformClick);
                 Assert.True(app.OnUi(() => form.Visible && form.Opacity == 1.0));
-                app.OnUi(() => { menu.Items[2].PerformClick(); return 0; });
+                app.OnUi(menu.Items[2].PerformClick);
                 Assert.True(app.Ended());
                 Assert.False(RunningApp.Field<NotifyIcon>(tray, "notifyIcon").Visible);
                 Assert.False(RunningApp.PortOpen());

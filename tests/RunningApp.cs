@@ -76,6 +76,11 @@ namespace proxy2.Tests
             return (T)form.EndInvoke(result);
         }
 
+        public void OnUi(Action a)
+        {
+            OnUi(() => { a(); return 0; });
+        }
+
         public bool Ended()
         {
             return ui.Join(10000);
