@@ -31,6 +31,11 @@ namespace proxy2
         private bool allowed;
 
         /// <summary>
+        /// 一度に一つのリクエストだけが確認を待つためのロック
+        /// </summary>
+        private readonly object confirmLock = new object();
+
+        /// <summary>
         /// コンストラクタ
         /// </summary>
         /// <param name="model"></param>
@@ -63,37 +68,40 @@ namespace proxy2
                 Thread.Sleep(500);
             }
 
-            FormShowDelegate fsd = new FormShowDelegate(this.ShowForm);
-            MainFormController mfc = (Controllers.GetController("main")) as MainFormController;
-
-            // The form has to be shown on the UI thread; Invoke blocks until the fade-in has
-            // finished.
-            mfc.Form.Invoke(fsd, new object[] { message });
-
-
-            // Reset after Invoke; a click during the fade-in is lost because these resets
-            // overwrite it.
-            formHidden = false;
-            allowed = false;
-
-
-            DateTime startTime = DateTime.Now;
-            // Polls every 500 ms, and after 10 s without an answer the bubble is closed and the
-            // request denied.
-            while (!formHidden)
+            // A request waits here until the one before it has its answer; the one before is
+            // ended by the hide above. The answer is reset before the bubble is shown, so that a
+            // click during the fade-in is kept.
+            lock (confirmLock)
             {
-                Thread.Sleep(500);
-                TimeSpan ts = DateTime.Now - startTime;
+                formHidden = false;
+                allowed = false;
 
-                if (ts.TotalMilliseconds >= 10000.0)
+                FormShowDelegate fsd = new FormShowDelegate(this.ShowForm);
+                MainFormController mfc = (Controllers.GetController("main")) as MainFormController;
+
+                // The form has to be shown on the UI thread; Invoke blocks until the fade-in has
+                // finished.
+                mfc.Form.Invoke(fsd, new object[] { message });
+
+
+                DateTime startTime = DateTime.Now;
+                // Polls every 500 ms, and after 10 s without an answer the bubble is closed and the
+                // request denied.
+                while (!formHidden)
                 {
-                    form.Invoke(new MethodInvoker(form.HideBySlow));
-                    formHidden = true;
-                    break;
-                }
-            }
+                    Thread.Sleep(500);
+                    TimeSpan ts = DateTime.Now - startTime;
 
-            return allowed;
+                    if (ts.TotalMilliseconds >= 10000.0)
+                    {
+                        form.Invoke(new MethodInvoker(form.HideBySlow));
+                        formHidden = true;
+                        break;
+                    }
+                }
+
+                return allowed;
+            }
         }
 
         /// <summary>

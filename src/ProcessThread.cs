@@ -64,10 +64,28 @@ namespace proxy2
                 }
             }
 
-            HttpWebRequest serverRequest = WebRequest.Create(context.Request.RawUrl) as HttpWebRequest;
+            HttpWebRequest serverRequest = null;
+            try
+            {
+                serverRequest = WebRequest.Create(context.Request.RawUrl) as HttpWebRequest;
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e.StackTrace);
+            }
+            // A request that names no http URL, such as one sent straight to the listener, cannot
+            // be forwarded.
+            if (serverRequest == null)
+            {
+                context.Response.StatusCode = 400;
+                context.Response.Close();
+                return;
+            }
             // No proxy is set, so the request goes direct and does not loop back through this same
             // proxy.
             serverRequest.Proxy = null;
+            // Redirects go back to the browser, which follows them itself.
+            serverRequest.AllowAutoRedirect = false;
 
             serverRequest.Method = context.Request.HttpMethod;
             serverRequest.ProtocolVersion = context.Request.ProtocolVersion;
@@ -117,10 +135,15 @@ namespace proxy2
             }
             catch (WebException we)
             {
+                // A 4xx or 5xx status comes with the server's response, which is passed on as it is.
+                serverResponse = we.Response as HttpWebResponse;
                 Console.WriteLine(we.StackTrace);
             }
-            // Any WebException, including a 4xx or 5xx status, ends up here and is reported as 503
-            // with an empty body.
+            catch (Exception e)
+            {
+                Console.WriteLine(e.StackTrace);
+            }
+            // Without a response from the server, the client gets 503 with an empty body.
             if (serverResponse == null)
             {
                 context.Response.ProtocolVersion = HttpVersion.Version11;
@@ -135,6 +158,16 @@ namespace proxy2
             context.Response.ProtocolVersion = serverResponse.ProtocolVersion;
             context.Response.StatusCode = (int)serverResponse.StatusCode;
             context.Response.StatusDescription = serverResponse.StatusDescription;
+            // The server's headers are passed on, except those about this connection, which the
+            // listener writes itself.
+            for (int i = 0; i < serverResponse.Headers.Count; i++)
+            {
+                string name = serverResponse.Headers.GetKey(i);
+                if (WebHeaderCollection.IsRestricted(name, true) || name.Equals("Connection", StringComparison.OrdinalIgnoreCase))
+                    continue;
+                foreach (string value in serverResponse.Headers.GetValues(i))
+                    context.Response.AppendHeader(name, value);
+            }
             context.Response.AddHeader("Server", serverResponse.Server);
 
             if (serverResponse.ContentLength >= 0)

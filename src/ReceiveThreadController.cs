@@ -80,22 +80,26 @@ namespace proxy2
             pt.RequestChecked += new ProcessThread.ReqeustCheckedHandler(pt_RequestChecked);
             Thread processThread = new Thread(pt.Run);
             processThread.Start();
-            threadList.Add(processThread);
-
-            // Finished threads are pruned only when a new request arrives; the list never shrinks
-            // while idle.
-            List<Thread> tmp = new List<Thread>();
-            foreach (Thread th in threadList)
+            // The list is shared with Stop, which runs on the UI thread.
+            lock (threadList)
             {
-                if (!th.IsAlive)
+                threadList.Add(processThread);
+
+                // Finished threads are pruned only when a new request arrives; the list never shrinks
+                // while idle.
+                List<Thread> tmp = new List<Thread>();
+                foreach (Thread th in threadList)
                 {
-                    tmp.Add(th);
+                    if (!th.IsAlive)
+                    {
+                        tmp.Add(th);
+                    }
                 }
-            }
 
-            foreach (Thread th in tmp)
-            {
-                threadList.Remove(th);
+                foreach (Thread th in tmp)
+                {
+                    threadList.Remove(th);
+                }
             }
 
         }
@@ -175,15 +179,18 @@ namespace proxy2
 
             // Request threads still waiting on a prompt or on the network are aborted
             // individually, and their failures are ignored.
-            foreach (Thread th in threadList)
+            lock (threadList)
             {
-                try
+                foreach (Thread th in threadList)
                 {
-                    th.Abort();
-                }
-                catch(Exception)
-                {
-                    // do nothing
+                    try
+                    {
+                        th.Abort();
+                    }
+                    catch(Exception)
+                    {
+                        // do nothing
+                    }
                 }
             }
         }

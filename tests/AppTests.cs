@@ -92,12 +92,16 @@ namespace proxy2.Tests
                 Assert.Equal("Taken", r.response.StatusDescription);
                 Assert.Equal("upstream", r.response.Server);
                 Assert.Equal("up", r.body);
+                Assert.Equal("text/plain", r.response.ContentType);
+                Assert.Equal(Upstream.Cookie, r.response.Headers["Set-Cookie"]);
                 Assert.Equal("POST", up.Last.HttpMethod);
                 Assert.Equal("a=1", up.LastBody);
                 Assert.Equal("application/x-www-form-urlencoded", up.Last.ContentType);
                 Assert.Equal("1", up.Last.Cookies["c"].Value);
                 Assert.Equal("http://127.0.0.1/from", up.Last.UrlReferrer.OriginalString);
                 Assert.Equal("test-agent", up.Last.UserAgent);
+                // The browser gets the redirect and follows it itself.
+                Assert.Equal(Upstream.Url + "target", RunningApp.Send(Upstream.Url + "moved").response.ResponseUri.AbsoluteUri);
             }
         }
 
@@ -113,7 +117,9 @@ namespace proxy2.Tests
 
                 using (Upstream up = new Upstream())
                 {
-                    Assert.Equal(503, (int)RunningApp.Send(Upstream.Url + "missing").response.StatusCode);
+                    var missing = RunningApp.Send(Upstream.Url + "missing");
+                    Assert.Equal(404, (int)missing.response.StatusCode);
+                    Assert.Equal("up", missing.body);
                     up.Chunked = true;
                     var r = RunningApp.Send(Upstream.Url + "x");
                     Assert.Equal(202, (int)r.response.StatusCode);
@@ -169,6 +175,24 @@ namespace proxy2.Tests
                 AssertBlocked(first.Result, "テスト掲示板");
                 Click(app, WaitBubble(app, "別の板"), "btnOk");
                 Assert.Equal("up", second.Result.body);
+            }
+        }
+
+        [Fact]
+        public void WatchedRequestsArrivingTogetherAreAskedOneAtATime()
+        {
+            using (Upstream up = new Upstream())
+            using (RunningApp app = new RunningApp(Checklist, Dummy))
+            {
+                // Both requests reach the bubble while the UI thread is busy.
+                app.Controller<MainFormController>("main").Form.BeginInvoke(new MethodInvoker(() => Thread.Sleep(1000)));
+                var requests = new[] { Task.Run(() => RunningApp.Send(Upstream.Url + "bbs/1")), Task.Run(() => RunningApp.Send(Upstream.Url + "bbs/2")) };
+                Thread.Sleep(500);
+                Click(app, WaitBubble(app, "テスト掲示板"), "btnOk");
+                int first = Task.WaitAny(requests);
+                Assert.Equal("up", requests[first].Result.body);
+                Click(app, WaitBubble(app, "テスト掲示板"), "btnCanel");
+                AssertBlocked(requests[1 - first].Result, "テスト掲示板");
             }
         }
 

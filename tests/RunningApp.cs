@@ -195,6 +195,7 @@ namespace proxy2.Tests
     public sealed class Upstream : IDisposable
     {
         public const string Url = "http://127.0.0.1:18080/";
+        public const string Cookie = "s=1; Expires=Wed, 21 Oct 2026 07:28:00 GMT";
 
         private readonly HttpListener listener = new HttpListener();
         public HttpListenerRequest Last;
@@ -216,6 +217,10 @@ namespace proxy2.Tests
                         Last = c.Request;
                         c.Response.StatusCode = c.Request.Url.AbsolutePath == "/missing" ? 404 : 202;
                         c.Response.StatusDescription = "Taken";
+                        c.Response.ContentType = "text/plain";
+                        c.Response.AppendHeader("Set-Cookie", Cookie);
+                        if (c.Request.Url.AbsolutePath == "/moved")
+                            c.Response.Redirect(Url + "target");
                         c.Response.AddHeader("Server", "upstream");
                         c.Response.SendChunked = Chunked;
                         byte[] data = Encoding.UTF8.GetBytes("up");
