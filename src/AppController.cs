@@ -11,12 +11,12 @@ namespace proxy2
         {
         }
 
-        public void AddController(string key, AbstractController contorller )
+        public void AddController(string key, AbstractController controller )
         {
             // Gives each controller access to its peers; the same key again replaces the earlier
             // controller.
-            contorller.Controllers = this;
-            this[key] = contorller;
+            controller.Controllers = this;
+            this[key] = controller;
         }
 
         /// <summary>

@@ -42,11 +42,11 @@ namespace proxy2
             }  
 
             // タスクトレイ
-            TaskTrayController taskTera = new TaskTrayController(appModel);
+            TaskTrayController taskTray = new TaskTrayController(appModel);
             // Register before building the later controllers, since their handlers look each other
             // up by these keys.
-            appController.AddController("task", taskTera);
-            taskTera.InitTaskTray();
+            appController.AddController("task", taskTray);
+            taskTray.InitTaskTray();
 
             // 確認フォーム
             ConfirmFormController cfc = new ConfirmFormController( appModel );

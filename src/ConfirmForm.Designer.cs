@@ -8,7 +8,7 @@ namespace proxy2
         private System.ComponentModel.IContainer components = null;
 
         internal System.Windows.Forms.Button btnOk;
-        internal System.Windows.Forms.Button btnCanel;
+        internal System.Windows.Forms.Button btnCancel;
         private System.Windows.Forms.TextBox tbxMessage;
 
         /// <summary>
@@ -33,7 +33,7 @@ namespace proxy2
         private void InitializeComponent()
         {
             this.btnOk = new System.Windows.Forms.Button();
-            this.btnCanel = new System.Windows.Forms.Button();
+            this.btnCancel = new System.Windows.Forms.Button();
             this.tbxMessage = new System.Windows.Forms.TextBox();
             this.SuspendLayout();
             // 
@@ -46,15 +46,15 @@ namespace proxy2
             this.btnOk.Text = "はい";
             this.btnOk.UseVisualStyleBackColor = true;
             // 
-            // btnCanel
+            // btnCancel
             // 
-            this.btnCanel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-            this.btnCanel.Location = new System.Drawing.Point(159, 57);
-            this.btnCanel.Name = "btnCanel";
-            this.btnCanel.Size = new System.Drawing.Size(75, 23);
-            this.btnCanel.TabIndex = 2;
-            this.btnCanel.Text = "いいえ";
-            this.btnCanel.UseVisualStyleBackColor = true;
+            this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.btnCancel.Location = new System.Drawing.Point(159, 57);
+            this.btnCancel.Name = "btnCancel";
+            this.btnCancel.Size = new System.Drawing.Size(75, 23);
+            this.btnCancel.TabIndex = 2;
+            this.btnCancel.Text = "いいえ";
+            this.btnCancel.UseVisualStyleBackColor = true;
             // 
             // tbxMessage
             // 
@@ -73,11 +73,11 @@ namespace proxy2
             this.AcceptButton = this.btnOk;
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.CancelButton = this.btnCanel;
+            this.CancelButton = this.btnCancel;
             this.ClientSize = new System.Drawing.Size(294, 112);
             this.ControlBox = false;
             this.Controls.Add(this.tbxMessage);
-            this.Controls.Add(this.btnCanel);
+            this.Controls.Add(this.btnCancel);
             this.Controls.Add(this.btnOk);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             this.Name = "ConfirmForm";

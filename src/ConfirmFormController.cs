@@ -48,7 +48,7 @@ namespace proxy2
             form.TopMost = true;
 
             form.btnOk.Click += new EventHandler(btnOk_Click);
-            form.btnCanel.Click += new EventHandler(btnCanel_Click);
+            form.btnCancel.Click += new EventHandler(btnCancel_Click);
         }
 
         /// <summary>
@@ -169,7 +169,7 @@ namespace proxy2
 
         #region イベント
 
-        private void btnCanel_Click(object sender, EventArgs e)
+        private void btnCancel_Click(object sender, EventArgs e)
         {
             form.HideBySlow();
             formHidden = true;

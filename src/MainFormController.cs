@@ -168,9 +168,9 @@ namespace proxy2
         {
             // Order matters: the tray icon goes first, then the listener and request threads are
             // stopped before the message loop ends.
-            TaskTrayController taskTera = (Controllers["task"] as TaskTrayController);
+            TaskTrayController taskTray = (Controllers["task"] as TaskTrayController);
             // タスクトレイのアイコンを隠す
-            taskTera.Hide();
+            taskTray.Hide();
 
             // 受信スレッドを停止する
             ReceiveThreadController recvThreadController = Controllers.GetController("receive") as ReceiveThreadController;

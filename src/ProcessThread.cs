@@ -37,12 +37,12 @@ namespace proxy2
         /// 処理の中でのチェックで未然と判断されたときに呼ばれるイベントのコールバック
         /// </summary>
         /// <param name="url"></param>
-        public delegate bool ReqeustCheckedHandler(HttpListenerContext context, CheckUrl url);
+        public delegate bool RequestCheckedHandler(HttpListenerContext context, CheckUrl url);
 
         /// <summary>
         /// イベント
         /// </summary>
-        public event ReqeustCheckedHandler RequestChecked;
+        public event RequestCheckedHandler RequestChecked;
         #endregion
 
         /// <summary>

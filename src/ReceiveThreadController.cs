@@ -77,7 +77,7 @@ namespace proxy2
             // One thread per request, so a request that waits on the prompt does not hold up other
             // requests.
             ProcessThread pt = new ProcessThread(context, am.CheckUrlList);
-            pt.RequestChecked += new ProcessThread.ReqeustCheckedHandler(pt_RequestChecked);
+            pt.RequestChecked += new ProcessThread.RequestCheckedHandler(pt_RequestChecked);
             Thread processThread = new Thread(pt.Run);
             processThread.Start();
             // The list is shared with Stop, which runs on the UI thread.

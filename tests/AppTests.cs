@@ -142,7 +142,7 @@ namespace proxy2.Tests
 
                 up.Last = null;
                 var no = Task.Run(() => RunningApp.Send(Upstream.Url + "bbs/write", "m=2"));
-                Click(app, WaitBubble(app, "テスト掲示板"), "btnCanel");
+                Click(app, WaitBubble(app, "テスト掲示板"), "btnCancel");
                 AssertBlocked(no.Result, "テスト掲示板");
                 Assert.Null(up.Last);
             }
@@ -191,7 +191,7 @@ namespace proxy2.Tests
                 Click(app, WaitBubble(app, "テスト掲示板"), "btnOk");
                 int first = Task.WaitAny(requests);
                 Assert.Equal("up", requests[first].Result.body);
-                Click(app, WaitBubble(app, "テスト掲示板"), "btnCanel");
+                Click(app, WaitBubble(app, "テスト掲示板"), "btnCancel");
                 AssertBlocked(requests[1 - first].Result, "テスト掲示板");
             }
         }
