@@ -36,8 +36,8 @@ namespace proxy2
         /// <summary>
         /// 処理の中でのチェックで未然と判断されたときに呼ばれるイベントのコールバック
         /// </summary>
-        /// <param name="url"></param>
-        public delegate bool RequestCheckedHandler(HttpListenerContext context, CheckUrl url);
+        /// <param name="checkUrl"></param>
+        public delegate bool RequestCheckedHandler(HttpListenerContext context, CheckUrl checkUrl);
 
         /// <summary>
         /// イベント

@@ -70,10 +70,10 @@ namespace proxy2
             {
                 try
                 {
-                    HttpListenerContext htmlContext = httpListener.GetContext();
+                    HttpListenerContext context = httpListener.GetContext();
                     // Throws if nothing subscribed to GetContext, and that exception is swallowed
                     // like any other.
-                    this.GetContext( htmlContext);
+                    this.GetContext( context);
                 }
                 catch (Exception)
                 {

@@ -107,14 +107,14 @@ namespace proxy2
         /// <summary>
         /// スレッド内でURLが危険な未然した時に呼ばれる
         /// </summary>
-        /// <param name="url"></param>
+        /// <param name="checkUrl"></param>
         /// <returns></returns>
-        private bool pt_RequestChecked(HttpListenerContext context, CheckUrl url)
+        private bool pt_RequestChecked(HttpListenerContext context, CheckUrl checkUrl)
         {
             AppModel am = model as AppModel;
 
             // An entry without a name is shown by its URL pattern instead.
-            string name = url.Name == "" ? url.Url : url.Name;
+            string name = checkUrl.Name == "" ? checkUrl.Url : checkUrl.Name;
             string message = string.Format("「{0}」に本当に書き込んで大丈夫？",name);
 
             ConfirmFormController cfc = Controllers.GetController("confirm") as ConfirmFormController;
