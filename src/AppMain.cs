@@ -33,9 +33,7 @@ namespace proxy2
 
             // Must run before any controller is built, because they read images, icons and the URL
             // list from the model.
-            bool result = LoadFiles(appModel);
-
-            if (!result)
+            if (!LoadFiles(appModel))
             {
                 MessageBox.Show("起動に必要なファイルが不足しています", appModel.AppTitle, MessageBoxButtons.OK);
                 throw new Exception("起動に必要なファイルが不足しています");

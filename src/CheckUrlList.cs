@@ -23,10 +23,9 @@ namespace proxy2
         {
             for (int i = 0; i < Count; i++)
             {
-                CheckUrl t = this[i];
                 // Plain, case-sensitive substring match, and the first match in file order wins;
                 // an empty Url entry would match every URL.
-                if (url.IndexOf(t.Url) >= 0)
+                if (url.IndexOf(this[i].Url) >= 0)
                 {
                     return i;
                 }

@@ -76,12 +76,11 @@ namespace proxy2
                 formHidden = false;
                 allowed = false;
 
-                FormShowDelegate fsd = new FormShowDelegate(this.ShowForm);
-                MainFormController mfc = (Controllers.GetController("main")) as MainFormController;
+                MainFormController mfc = Controllers.GetController("main") as MainFormController;
 
                 // The form has to be shown on the UI thread; Invoke blocks until the fade-in has
                 // finished.
-                mfc.Form.Invoke(fsd, new object[] { message });
+                mfc.Form.Invoke(new FormShowDelegate(this.ShowForm), new object[] { message });
 
 
                 DateTime startTime = DateTime.Now;
@@ -117,7 +116,7 @@ namespace proxy2
         private void ShowForm(string message)
         {         
             AppModel am = (AppModel)model;
-            MainFormController mfc = (Controllers["main"]) as MainFormController;
+            MainFormController mfc = Controllers["main"] as MainFormController;
           
             Screen screen = Screen.FromControl(mfc.Form);
             Rectangle r = screen.WorkingArea;

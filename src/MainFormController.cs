@@ -168,7 +168,7 @@ namespace proxy2
         {
             // Order matters: the tray icon goes first, then the listener and request threads are
             // stopped before the message loop ends.
-            TaskTrayController taskTray = (Controllers["task"] as TaskTrayController);
+            TaskTrayController taskTray = Controllers["task"] as TaskTrayController;
             // タスクトレイのアイコンを隠す
             taskTray.Hide();
 

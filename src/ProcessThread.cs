@@ -57,8 +57,7 @@ namespace proxy2
             {
                 // Throws if no handler is attached; false means the handler has already answered
                 // the client.
-                bool result = RequestChecked(context, this.checkUrlList[index]);
-                if (!result)
+                if (!RequestChecked(context, this.checkUrlList[index]))
                 {
                     return;
                 }

@@ -118,9 +118,7 @@ namespace proxy2
             string message = string.Format("「{0}」に本当に書き込んで大丈夫？",name);
 
             ConfirmFormController cfc = Controllers.GetController("confirm") as ConfirmFormController;
-            bool ret = cfc.ShowConfirm(message);
-
-            if( !ret )
+            if (!cfc.ShowConfirm(message))
             {
                 // Every "$target" in dummy.html is replaced by the site name before UTF-8
                 // encoding.
