@@ -11,7 +11,7 @@ using Xunit;
 namespace proxy2.Tests
 {
     /// <summary>
-    /// The jobs of the running program, through 127.0.0.1:8080.
+    /// What the running program does, through 127.0.0.1:8080.
     /// </summary>
     public class AppTests
     {
